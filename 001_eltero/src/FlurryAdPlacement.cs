@@ -1,0 +1,6 @@
+public enum FlurryAdPlacement
+{
+	BannerBottom = 0,
+	BannerTop = 1,
+	FullScreen = 2,
+}

@@ -1,0 +1,4 @@
+public interface IJSONEncodeable
+{
+	string ToJSON();
+}

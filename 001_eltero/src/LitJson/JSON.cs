@@ -1,0 +1,22 @@
+using System;
+using System.Reflection;
+
+namespace LitJson {
+	enum Condition {
+		InArray, InObject, NotAProperty, Property, Value
+	}
+
+	internal struct PropertyMetadata {
+		public MemberInfo Info;
+		public bool       IsField;
+		public Type       Type;
+	}
+
+	internal delegate void ExporterFunc (Object obj, JsonWriter writer);
+	public delegate void ExporterFunc<T> (T obj, JsonWriter writer);
+
+	internal delegate Object         ImporterFunc (Object input);
+	public delegate       TValue ImporterFunc<TJson,TValue> (TJson input);
+
+	public delegate IJsonWrapper WrapperFactory ();
+}

@@ -1,0 +1,83 @@
+using UnityEngine;
+
+namespace eltero
+{
+    public class AchievementsMgr_Null : AchievementsMgr.IPlatformImplementation
+    {
+
+        public AchievementsMgr_Null() { }
+
+        public override void Init(Config config)
+        {
+        }
+
+        public override bool IsLoggedIn
+        {
+            get
+            {
+                return mIsConnected;
+            }
+        }
+
+        public override void Login()
+        {
+            mIsConnected = true;
+            OnLogin(true);
+        }
+
+        public override void clear(bool resetAccounts)
+        {
+        }
+
+        public override string UserID
+        {
+            get { return null; }
+        }
+
+        public override string UserDisplayName
+        {
+            get { return null; }
+        }
+
+        public override void SetAchievementCompleted(int achievementNumber)
+        {
+            if (AchievementPost != null)
+            {
+                AchievementPost(true);
+            }
+        }
+
+        public override int GetAchievementPoints(int achievementNumber)
+        {
+            return 0;
+        }
+
+        public override void ViewAchievements()
+        {
+        }
+
+        public override void UpdateLeaderboardScore(int leaderboardNumber, int score)
+        {
+            if (LeaderboardPost != null)
+            {
+                LeaderboardPost(true);
+            }
+        }
+
+        public override void ViewLeaderboards()
+        {
+        }
+
+        public override bool hasOwnAchievementPopup()
+        {
+            return false;
+        }
+
+        public override bool hasOwnLeaderboardPopup()
+        {
+            return false;
+        }
+
+        private bool mIsConnected = false;
+    }
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+
+public class MenuFB_initialize : MonoBehaviour {
+
+	string code;
+	/// <summary>
+	/// Outside the web player the component is disabled, so Start never subscribes or logs in.
+	/// </summary>
+	void Awake(){
+		if(!Application.isWebPlayer){
+			Destroy (gameObject);
+			enabled = false;
+		}
+		if(PlayerPrefs.HasKey ("lang")){
+			code = PlayerPrefs.GetString("lang");
+			Language.SwitchLanguage(code);
+		}
+	}
+
+	// Use this for initialization
+	void Start () {
+		FacebookPC.onLogin += (bool _success, LitJson.JsonData _response) => {
+			if(_success){
+				FacebookPC.isSessionValid = true;
+				Application.LoadLevel("HOME");
+				return;
+			}
+			// A failed login asks again at once, with no limit.
+			FacebookPC.isSessionValid = false;
+			login();
+			return;
+		};
+		login();
+	}
+
+	void login(){
+		FacebookPC.login("email,publish_actions,publish_stream");
+	}
+}

@@ -1,0 +1,90 @@
+using UnityEngine;
+
+public class MenuTweenMgr : MonoBehaviour {
+
+	public Camera cam;
+	public GUIText status;
+	public int counter;
+	public GameObject homeObj, rGroup, lGroup;
+	public float homeStart, rGroupStart, lGroupStart;
+	
+	void Start(){
+		counter = 1;
+		// The start positions are read after a short delay, but Check runs at once, so HomeReturn
+		// moves the groups to x = 0 before the start values are set.
+		Invoke("GetPos", .01f);
+		Check ();
+	}
+
+	void Update(){
+
+		// Next page
+		if (Input.GetKeyDown(KeyCode.PageDown)) {
+			counter++;
+			Check ();
+		}
+
+		// Prev page
+		if (Input.GetKeyDown(KeyCode.PageUp)) {
+			// Paging back below 1 matches no page, since Check only wraps counts above 3.
+			counter--;
+			Check ();
+		}
+	}
+
+	void GetPos()
+	{
+		rGroupStart = rGroup.transform.position.x;
+		lGroupStart = lGroup.transform.position.x;
+	}
+
+	void Check()
+	{
+		// At the very end, loop back to the beginning.
+		if (counter > 3) { counter = 1; }
+
+		if (counter == 1){
+			status.text = "Home";
+			HomeReturn ();
+		}
+		if (counter == 2){
+			status.text = "Options";
+			HomeExit ();
+		}
+		if (counter == 3){
+			status.text = "Guide";
+		}
+
+
+	}
+
+	void HomeReturn()
+	{
+		Vector3 tempR = rGroup.transform.position;
+		Vector3 tempL = lGroup.transform.position;
+
+		tempR.x = rGroupStart;
+		tempL.x = lGroupStart;
+
+		rGroup.transform.position = tempR;
+		lGroup.transform.position = tempL;
+
+		cam.transform.position = new Vector3(0, 0, -100);
+	}
+
+	void HomeExit()
+	{
+		Vector3 tempR = rGroup.transform.position;
+		Vector3 tempL = lGroup.transform.position;
+		
+		// These x offsets push both groups off-screen; the camera moves up 20 to show the options
+		// page.
+		tempR.x = 10;
+		tempL.x = -100;
+		
+		rGroup.transform.position = tempR;
+		lGroup.transform.position = tempL;
+		
+		cam.transform.position = new Vector3(0, 20, -100);
+	}
+}
