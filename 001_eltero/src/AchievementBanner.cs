@@ -36,7 +36,7 @@ public class AchievementBanner : MonoBehaviour
             Texture2D image = Resources.Load(IconTexture, typeof(Texture2D)) as Texture2D;
             if(image != null)
             {
-                GameObject iconObj = Utilities.CreatePlaneObject(image, IconMaterial, 0, 0);
+                GameObject iconObj = eltero.AchievementBanner.CreatePlaneObject(image, IconMaterial, 0, 0);
                 iconObj.transform.localPosition = Vector3.zero;
                 // The icon is reparented before IconPosition is applied so that position is taken
                 // relative to the banner.

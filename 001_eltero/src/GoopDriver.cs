@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using eltero;
+using Slog = NordeniaDebug;
 
 public class GoopDriver : MonoBehaviour
 {

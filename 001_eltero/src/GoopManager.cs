@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections;
 using eltero;
 using HTTP;
+using Slog = NordeniaDebug;
 using System.IO;
 
 public class GoopManager {
@@ -663,7 +664,7 @@ public class GoopManager {
 		string raw_data = UnityEngine.PlayerPrefs.GetString(PLAYER_PREFS_EVENT_QUEUE_KEY, string.Empty);
 		if (raw_data != string.Empty) {
 			
-			string decoded_data = eltero.Security.Decode(raw_data, QUEUE_SALT);
+			string decoded_data = Security.Decode(raw_data, QUEUE_SALT);
 			
 			if (decoded_data != null) {
 				byte[] data = System.Convert.FromBase64String(decoded_data);

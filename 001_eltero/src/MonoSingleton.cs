@@ -15,6 +15,8 @@ public class MonoSingleton<T> : MonoBehaviour where T : Component
 			mInstance = singletonObj.GetComponent<T>();
 
 			mInitializing = false;
+
+			(mInstance as MonoSingleton<T>).OnInitSingleton();
 		}
 		else
 		{
@@ -23,6 +25,11 @@ public class MonoSingleton<T> : MonoBehaviour where T : Component
 
 	}
 	
+	// called on the new instance once it is created
+	protected virtual void OnInitSingleton()
+	{
+	}
+
 	// PUBLIC
 	public static T Instance
 	{

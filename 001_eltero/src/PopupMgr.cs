@@ -154,7 +154,7 @@ public class PopupMgr : MonoBehaviour
 			}
 			else if( Background_Interactive.enabled )
 			{
-				if( Utilities.GuiClickState( Background_Interactive ) < 0 )
+				if( Util.gui_click_state( Background_Interactive ) < 0 )
 				{
 					StartCoroutine( HideAndCallDelegateCoroutine( true ) );
 				}

@@ -30,7 +30,7 @@ public class PopupMgr_Button : MonoBehaviour
 	{
 		if( mIsEnabled )
 		{
-			int curState = Utilities.GuiClickState( gameObject.guiTexture );
+			int curState = Util.gui_click_state( gameObject.guiTexture );
 			
 			if( curState==1 )
 				gameObject.guiTexture.texture = Button_Clicked;

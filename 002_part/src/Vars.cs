@@ -82,6 +82,46 @@ public class Vars : MonoBehaviour { // Init all global vars.
 	public static bool deleteCam;
 
 	public static bool fromPause;
+
+	// Menus, files and console controls
+	public static bool debugMode;
+	public static bool inGame;
+	public static bool controlEnabled;
+	public static bool panic;
+	public static bool rally;
+	public static bool showMouse;
+	public static bool up;
+	public static bool down;
+	public static bool btn1;
+	public static bool btn2;
+	public static bool btn3;
+	public static bool btn4;
+	public static bool btnL1;
+	public static bool btnL2;
+	public static bool btnR1;
+	public static bool btnR2;
+	public static bool fromEditor;
+	public static string savedFilename;
+	public static string tempWorld;
+	public static string levelCode;
+	public static string codeStamp;
+	/// <summary>
+	/// The level-code service, on this machine.
+	/// </summary>
+	public static string codeGen = "http://127.0.0.1:8421/code";
+	public static string lang;
+	public static string HomePage;
+	public static Texture2D riderHead;
+	public static Texture2D riderBody;
+	public static Texture2D deadHead;
+	public static Texture2D deadBody;
+	/// <summary>
+	/// Where the asset bundles are served, on this machine; the platform's bundle name follows.
+	/// </summary>
+	public static string assetBundlePath = "http://127.0.0.1:8421/bundles/";
+	public static string assetBundleURL;
+	public static int assetBundleVersion;
+	public static bool assetBundleLoaded;
 	
 	// Premous Riders
 	

@@ -8,7 +8,7 @@ public class Ghost_PreLogin : MonoBehaviour {
 	void Start () {
 		// When offline, show the popup and let Update leave the scene once it closes.
 		if(Application.internetReachability == NetworkReachability.NotReachable){
-			PopupMgr.ShowPopup("Oops!", "We cannot reach the internet.\nplease connect and try again...", PopupMgr.Style.ErrorText);
+			PopupMgr.ShowPopup("Oops!", "We cannot reach the internet.\nplease connect and try again...", PopupMgr.Style.oops);
 			exit = true;
 			return;
 		}

@@ -461,7 +461,7 @@ public class Config
 		TextAsset xmlFile = Resources.Load(xmlResourceName, typeof(TextAsset)) as TextAsset;
 		// The resource is stored encoded; it must be decoded with the config salt before
 		// tokenising. A missing resource makes xmlFile null and throws here.
-		string xmlStr = Security.Decode(xmlFile.text, Security.ConfigSalt, false);
+		string xmlStr = Security.Decode(xmlFile.text, Security.ConfigSalt);
 		LoadFromString(xmlStr);
 	}
 	

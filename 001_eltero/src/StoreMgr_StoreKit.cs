@@ -1,0 +1,6 @@
+public class StoreMgr_StoreKit : StoreMgr_Null
+{	
+	public StoreMgr_StoreKit()
+	{
+	}
+}
