@@ -1,8 +1,11 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -39,15 +42,41 @@ public abstract class GameTest : IDisposable
 	protected static Services.Server StartServices(string dir) =>
 		Services.Server.Start(0, Path.Combine(dir, "services"), new GFInventory().hashSecret, "local-api-key", "local-title-id");
 
-	// Static fields of the game's classes back to their initializers, as in a new process.
+	// Static fields of the game's classes back to their first values, as in a new process:
+	// collections and arrays as copies of what they first held, and the game's own singletons
+	// (e.g. GoopManager.instance) made anew before the rest is restored.
+	// Types holding such a singleton are read last, so that their constructors' side effects
+	// (e.g. a first log line) do not show in the others' first values.
+	static readonly Dictionary<FieldInfo, object> firstValues = typeof(Vars).Assembly.GetTypes()
+		.SelectMany(t => new[] { t, t.BaseType })
+		.Where(t => t != null && t.Assembly == typeof(Vars).Assembly && !t.ContainsGenericParameters).Distinct()
+		.Select(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+			.Where(f => !f.IsLiteral && !f.IsInitOnly).ToArray())
+		.OrderBy(fields => fields.Any(f => f.FieldType.Assembly == typeof(Vars).Assembly && f.FieldType.IsClass
+			&& !typeof(Object).IsAssignableFrom(f.FieldType) && !typeof(Delegate).IsAssignableFrom(f.FieldType)))
+		.SelectMany(fields => fields).ToList()
+		.ToDictionary(f => f, f => f.GetValue(null));
+
+	static bool IsSingleton(object value) => value != null && value.GetType().Assembly == typeof(Vars).Assembly && !(value is Object);
+
 	static void ResetStatics()
 	{
-		foreach (Type type in typeof(Vars).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
-			.SelectMany(t => new[] { t, t.BaseType }).Where(t => t != null && t.Assembly == typeof(Vars).Assembly && !t.ContainsGenericParameters).Distinct())
+		foreach (var first in firstValues.Where(f => IsSingleton(f.Value)))
+			first.Key.SetValue(null, Activator.CreateInstance(first.Value.GetType(), true));
+		foreach (var first in firstValues.Where(f => !IsSingleton(f.Value)))
 		{
-			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-			type.TypeInitializer?.Invoke(null, null);
+			object value = first.Value;
+			if (value is Array array) value = array.Clone();
+			else if (value is ICollection) value = Activator.CreateInstance(value.GetType(), value);
+			first.Key.SetValue(null, value);
 		}
+	}
+
+	/// <summary>The next start of the game: a new process over the same data folder.</summary>
+	protected static void Restart()
+	{
+		Host.Reset();
+		PluginHost.Reset();
+		ResetStatics();
 	}
 }
