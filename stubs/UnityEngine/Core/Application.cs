@@ -44,11 +44,13 @@ namespace UnityEngine
         {
             if (pendingLevel == null || (pendingOp != null && Time.frameCount <= requestFrame)) return;
             AsyncOperation op = pendingOp;
-            loadedLevelName = pendingLevel;
+            string level = pendingLevel;
             pendingLevel = null;
             pendingOp = null;
+            // The old level's objects are destroyed while it is still the loaded level, as in Unity.
             foreach (GameObject g in GameObject.scene.ToArray())
                 if (g.transform.parentT == null && !g.keepOnLoad) Object.DestroyNow(g);
+            loadedLevelName = level;
             if (op != null) op.isDone = true;
         }
 
