@@ -39,11 +39,11 @@ public class Facebook : MonoBehaviour {
 			
 			if (touch.phase == TouchPhase.Ended) {
 				renderer.material.mainTexture = texture_unclicked; 
-				// The release must also land on the button. cango is never cleared, so an earlier
-				// press keeps it armed.
+				// The release must also land on the button.
 				if (Physics.Raycast (ray, out hit, 100) && hit.collider.gameObject == gameObject && cango) {
 					Run ();
 				}
+				cango = false;
 		
 			}	
 		}
