@@ -32,7 +32,7 @@ public class AppRating
             NordeniaSystemUtils.AppRatingResponse appResponse = NordeniaSystemUtils.GetLastAppRatingResponse();
             if (appResponse != NordeniaSystemUtils.AppRatingResponse.DontAskAgain)
             {
-                // A build version unlike the one stored asks again even after an earlier decline,
+                // A build version unlike the one stored asks again even after an earlier rating,
                 // but not after DontAskAgain.
                 bool resetPopup = CheckForNewBuildVersion();
                 if (resetPopup || appResponse == NordeniaSystemUtils.AppRatingResponse.Ask)

@@ -11,7 +11,8 @@ public class NordeniaSystemUtils
     public enum AppRatingResponse
     {
         Ask,
-        DontAskAgain
+        DontAskAgain,
+        Rated
     }
 
     const string APP_RATING_RESPONSE_KEY = "AppRatingResponse";
@@ -23,8 +24,8 @@ public class NordeniaSystemUtils
     }
 
     /// <summary>
-    /// Asks the player to rate the app. Rating opens the link and, like "Don't ask again", stops
-    /// further asking; "Later" keeps asking.
+    /// Asks the player to rate the app. Rating opens the link and stops asking until a new build
+    /// version; "Don't ask again" stops it for good; "Later" keeps asking.
     /// </summary>
     public static void ShowAppRatingDialog(string link, string title)
     {
@@ -33,7 +34,7 @@ public class NordeniaSystemUtils
             {
                 Application.OpenURL(link);
             }
-            AppRatingResponse response = (button == "Later") ? AppRatingResponse.Ask : AppRatingResponse.DontAskAgain;
+            AppRatingResponse response = (button == "Rate") ? AppRatingResponse.Rated : (button == "Later") ? AppRatingResponse.Ask : AppRatingResponse.DontAskAgain;
             UserData.SetInt(APP_RATING_RESPONSE_KEY, (int)response);
         });
     }
