@@ -23,12 +23,10 @@ public class OpenCode : MonoBehaviour {
 
 	public IEnumerator LoadSharedWorld(string fname)
 	{
-		NativeDialogs.Instance.ShowProgressDialog( "Retrieving Data", "Please be patient while we look for your level." );
-
-		// An empty code returns straight away, so the progress dialog shown above is never hidden
-		// on that path.
 		if (fname != string.Empty)
 		{
+			NativeDialogs.Instance.ShowProgressDialog( "Retrieving Data", "Please be patient while we look for your level." );
+
 			// Formulate the parameter(s) to be sent
 			WWWForm form = new WWWForm();
 			form.AddField( "action", 1 );

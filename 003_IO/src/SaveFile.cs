@@ -64,10 +64,11 @@ public class SaveFile : MonoBehaviour {
 	
 	public void SaveDialog(string data)
 	{
-		// The prompt is prefilled with the current savedFilename, and the callback saves whichever
-		// button was pressed, Cancel included.
+		// The prompt is prefilled with the current savedFilename.
 		NativeDialogs.Instance.ShowPromptMessageBox( "Save Level", string.Empty, Vars.savedFilename, new string[] { "Save", "Cancel" }, (prompt, button) => { 
-			SaveIt(prompt, data);
+			if (button == "Save") {
+				SaveIt(prompt, data);
+			}
 		});
 
 		NordeniaSystemUtils.GarbageCollect();
@@ -194,10 +195,10 @@ public class SaveFile : MonoBehaviour {
 
 	public IEnumerator LoadSharedWorld(string fname)
 	{
-		NativeDialogs.Instance.ShowProgressDialog( "Retrieving Data", "Please be patient while we look for your level." );
-
 		if (fname != string.Empty)
 		{
+			NativeDialogs.Instance.ShowProgressDialog( "Retrieving Data", "Please be patient while we look for your level." );
+
 			// Formulate the parameter(s) to be sent
 			WWWForm form = new WWWForm();
 			form.AddField( "action", 1 );
@@ -262,13 +263,10 @@ public class SaveFile : MonoBehaviour {
 				// Remove the .Store directory because the app store won't allow it.
 				if (file != ".DS_S"){
 					
-					files += file;
-					// The comma rule assumes one skipped entry: for n files the first n-1 get a
-					// trailing comma. Without a .DS_Store file, the last two names get no
-					// separator between them.
-					if (count < info.Length-2){
+					if (count > 0){
 						files += ",";
 					}
+					files += file;
 
 					count++;
 					
