@@ -38,6 +38,11 @@ public class GFInventory : MonoBehaviour {
 	        return _instance;
 	    }
 	}
+	
+	void Start() {
+		StartCoroutine(LoadProductList());
+		StartCoroutine(RefreshInventory());
+	}
 		
 	/*
 	 * Returns a product from the locals list
