@@ -666,7 +666,7 @@ public class GoopManager {
 			
 			string decoded_data = Security.Decode(raw_data, QUEUE_SALT);
 			
-			if (decoded_data != null) {
+			if (decoded_data != raw_data) {
 				byte[] data = System.Convert.FromBase64String(decoded_data);
 				using (BinaryReader reader = new BinaryReader(new MemoryStream(data))) {
 					int version = reader.ReadInt32();
