@@ -602,7 +602,7 @@ namespace eltero
 				{
 					string[] details = key.Split(',');
 					if ( mLeaderboardInfo.ContainsKey( details[0] ) )
-						mAwaitingLeaderboards[ mLeaderboardInfo[details[0]].index ] = int.Parse( details[1] );
+						mAwaitingLeaderboards[ mLeaderboardInfo[details[0]].index ] = mLeaderboardInfo[details[0]].currentScore = int.Parse( details[1] );
 				}
 			}
         }
