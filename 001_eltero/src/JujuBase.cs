@@ -656,7 +656,7 @@ public class JujuBase : MonoSingleton<JujuBase>
 		string str = "{sessionId:" + eventReq.sessionId
 					+ ",userId:" + mUserId
 					+ ",platform:" + JujuBaseUtils.GetPlatform()
-					+ ",deviceType:" + JujuBaseUtils.GetDeviceType()
+					+ ",deviceType:" + Quotes(JujuBaseUtils.GetDeviceType())
 					+ ",deviceId:" + JujuBaseUtils.GetDeviceId(mJujuBaseGUID) 
 					+ ",titleId:" + Quotes(mTitleId)
 					+ ",titleSKUId:" + Quotes(mTitleSKUId)
