@@ -45,15 +45,16 @@ public abstract class GameTest : IDisposable
 	// Static fields of the game's classes back to their first values, as in a new process:
 	// collections and arrays as copies of what they first held, and the game's own singletons
 	// (e.g. GoopManager.instance) made anew before the rest is restored.
-	// Types holding such a singleton are read last, so that their constructors' side effects
-	// (e.g. a first log line) do not show in the others' first values.
+	// Types whose static initializer may make such a singleton are read last, so that their
+	// constructors' side effects (e.g. a first log line, or eltero.Config's lazily loaded root)
+	// do not show in the others' first values.
 	static readonly Dictionary<FieldInfo, object> firstValues = typeof(Vars).Assembly.GetTypes()
 		.SelectMany(t => new[] { t, t.BaseType })
 		.Where(t => t != null && t.Assembly == typeof(Vars).Assembly && !t.ContainsGenericParameters).Distinct()
 		.Select(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 			.Where(f => !f.IsLiteral && !f.IsInitOnly).ToArray())
 		.OrderBy(fields => fields.Any(f => f.FieldType.Assembly == typeof(Vars).Assembly && f.FieldType.IsClass
-			&& !typeof(Object).IsAssignableFrom(f.FieldType) && !typeof(Delegate).IsAssignableFrom(f.FieldType)))
+			&& !typeof(Object).IsAssignableFrom(f.FieldType) && !typeof(Delegate).IsAssignableFrom(f.FieldType)) && fields[0].DeclaringType.TypeInitializer != null)
 		.SelectMany(fields => fields).ToList()
 		.ToDictionary(f => f, f => f.GetValue(null));
 
