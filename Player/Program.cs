@@ -5,6 +5,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 static class Program
 {
@@ -25,6 +26,11 @@ static class Program
 		Console.WriteLine("Services on " + services.Url + ", data in " + data);
 
 		new GameObject("Start").AddComponent<GameStart>();
+		Host.Frame();
+		foreach (Object running in Object.FindObjectsOfType(typeof(MonoBehaviour)))
+			if (running.GetType().Assembly == typeof(GameStart).Assembly)
+				Console.WriteLine("Running: " + running.GetType().Name + " on " + running.name);
+		Console.WriteLine("Flurry sessions: " + string.Join(", ", FlurryAndroid.Sessions));
 		Host.RunSeconds(seconds);
 		Host.Quit();
 		Host.Frame();
