@@ -13,7 +13,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> all = new List<MonoBehaviour>();
         [NonSerialized] internal bool awoken, started;
 
-        public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine);
+        public Coroutine StartCoroutine(IEnumerator routine) { Used(); return Coroutines.Start(this, routine); }
 
         // Unity stops only coroutines started by name; this code starts none by name, so nothing matches.
         public void StopCoroutine(string methodName) { }

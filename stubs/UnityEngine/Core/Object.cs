@@ -19,6 +19,12 @@ namespace UnityEngine
 
         static bool Alive(Object o) => (object)o != null && !o.destroyed;
 
+        // Using a destroyed object throws, as in Unity.
+        internal void Used()
+        {
+            if (destroyed) throw new NullReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+        }
+
         public static bool operator ==(Object x, Object y)
         {
             if ((object)x == null) return !Alive(y);

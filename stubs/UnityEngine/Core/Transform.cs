@@ -20,7 +20,7 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get => parentT == null ? localPos : parentT.TransformPoint(localPos);
+            get { Used(); return parentT == null ? localPos : parentT.TransformPoint(localPos); }
             set => localPos = parentT == null ? value : parentT.InverseTransformPoint(value);
         }
 
