@@ -15,6 +15,10 @@ public class ButtonEvents : MonoBehaviour
 		yPos_up = levels.transform.position.y;
 	}
 
+	void OnDestroy () {
+		MenuEventManager.onEvent -= onEvent;
+	}
+
 	void Start()
 	{
 		// Shows the world page first when the scene starts.

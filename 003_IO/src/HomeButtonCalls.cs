@@ -20,9 +20,11 @@ public class HomeButtonCalls : MonoBehaviour {
 	float diffAmount = .1f;
 
 	void Awake () {
-		// This subscribes without ever unsubscribing, so a destroyed button's handler stays in the
-		// static event.
 		MenuBtnMgr.onPress += onPress;
+	}
+
+	void OnDestroy () {
+		MenuBtnMgr.onPress -= onPress;
 	}
 	
 	void onPress(string objName)
