@@ -10,9 +10,7 @@ public class MenuTweenMgr : MonoBehaviour {
 	
 	void Start(){
 		counter = 1;
-		// The start positions are read after a short delay, but Check runs at once, so HomeReturn
-		// moves the groups to x = 0 before the start values are set.
-		Invoke("GetPos", .01f);
+		GetPos ();
 		Check ();
 	}
 
@@ -26,7 +24,6 @@ public class MenuTweenMgr : MonoBehaviour {
 
 		// Prev page
 		if (Input.GetKeyDown(KeyCode.PageUp)) {
-			// Paging back below 1 matches no page, since Check only wraps counts above 3.
 			counter--;
 			Check ();
 		}
@@ -42,6 +39,7 @@ public class MenuTweenMgr : MonoBehaviour {
 	{
 		// At the very end, loop back to the beginning.
 		if (counter > 3) { counter = 1; }
+		if (counter < 1) { counter = 3; }
 
 		if (counter == 1){
 			status.text = "Home";
