@@ -84,6 +84,7 @@ public class VerticalSlider : MonoBehaviour {
 		
 		if (status) { Display(); }						// Display the data on screen. Good for QA.
 		if (parented == false && validFile){ Boundary(); }										// Limits have been set to the start and end position of the slider.
+		if (sliding && canDrag){ ReleaseSlide(); }
 		
 	}
 	
