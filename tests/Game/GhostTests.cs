@@ -45,13 +45,15 @@ public class GhostTests : GameTest
 		for (int f = 0; f < 60 && ghost; f++)
 		{
 			Host.Frame();
-			if (Vars.playback && (replay.Count == 0 || replay[^1].x != t.position.x))
+			if (ghost && Vars.playback && (replay.Count == 0 || replay[^1].x != t.position.x))
 				replay.Add((f, t.position.x, Vars.animrec));
 		}
 		Assert.False(ghost);
 		Assert.Equal(1, Ghostnew.counter);
-		Assert.Equal(new[] { 1f, 6, 11, 16, 21, 26, 30 }, replay.Select(r => r.x));
-		Assert.Equal(new[] { 1, 0, 2, 1, 0, 2, 0 }, replay.Select(r => r.anim));
+		// The last sample plays in the frame the ghost destroys itself.
+		Assert.Equal(new[] { 1f, 6, 11, 16, 21, 26 }, replay.Select(r => r.x));
+		Assert.Equal(new[] { 1, 0, 2, 1, 0, 2 }, replay.Select(r => r.anim));
+		Assert.Equal(0, Vars.animrec);
 		Assert.All(replay.Skip(1).Zip(replay, (b, a) => b.frame - a.frame), d => Assert.Equal(5, d));
 	}
 
