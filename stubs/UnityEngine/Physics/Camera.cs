@@ -8,7 +8,6 @@ namespace UnityEngine
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000;
         public float aspect => (float)Screen.width / Screen.height;
 
         // The first enabled camera tagged "MainCamera".

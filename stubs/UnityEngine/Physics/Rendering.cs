@@ -27,8 +27,6 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
 
-        public Material sharedMaterial { get => shared; set { shared = value; instanced = false; } }
-
         // The renderer's own copy of its material, made on first use, as in Unity.
         public Material material
         {
