@@ -99,7 +99,7 @@ namespace UnityEngine
             }).ToArray();
 
         // One physics step, called by the frame loop: rigidbodies move, then trigger colliders that started to
-        // overlap another collider get OnTriggerEnter, both sides.
+        // overlap another collider get OnTriggerEnter, both sides (no Rigidbody needed here, unlike Unity).
         internal static void Simulate(float dt)
         {
             foreach (Rigidbody r in Object.Live<Rigidbody>().ToList()) r.Step(dt);
