@@ -39,8 +39,8 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>Starts the services stand-in on a free port with its data in this test's folder.</summary>
-	protected static Services.Server StartServices(string dir) =>
-		Services.Server.Start(0, Path.Combine(dir, "services"), new GFInventory().hashSecret, "local-api-key", "local-title-id");
+	protected static Services.Server StartServices(string dir) => Services.Program.Start(new string[] {
+		"--port", "0", "--config", Path.Combine(Host.ResourcesPath, "config.xml"), "--data", Path.Combine(dir, "services") });
 
 	// Static fields of the game's classes back to their first values, as in a new process:
 	// collections and arrays as copies of what they first held, and the game's own singletons
