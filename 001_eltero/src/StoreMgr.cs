@@ -356,7 +356,7 @@ public class StoreMgr : MonoSingleton<StoreMgr> {
 				kv.Value.numPurchased = util.GetInt(kv.Key);
 			}
 			
-			mIsSynced = ((util.GetInt("StoreMgrSynced") != 0) && (util.GetInt("StoreMgrWasPurchasing") != 0));
+			mIsSynced = ((util.GetInt("StoreMgrSynced") != 0) && (util.GetInt("StoreMgrWasPurchasing") == 0));
 		}
 	}
 	

@@ -71,6 +71,17 @@ public class StoreTests : GameTest
 		Assert.Equal(1, StoreMgr.NumPurchasesOfItem("gold_pack"));
 		Assert.Equal(0, StoreMgr.NumPurchasesOfItem("remove_ads"));
 		Assert.False(StoreMgr.IsLoggedIn);
+		Assert.True(StoreMgr.IsSynced);
+
+		// A state flushed while a purchase is in flight loads as not synced.
+		StoreMgr.Login();
+		Host.Frame();
+		StoreMgr.Purchase("remove_ads");
+		StoreMgr.FlushState();
+		Restart();
+		ConfigData.Load("config");
+		StoreMgr.Init();
+		Assert.False(StoreMgr.IsSynced);
 		StoreMgr.ResetState();
 		Assert.False(StoreMgr.IsPurchased("gold_pack"));
 	}
