@@ -1,5 +1,6 @@
 // Stands in for the game's HTTP services on 127.0.0.1: the level-code service (Vars.codeGen),
-// the shop (GFInventory, <path>index.php?q=<cmd>) and the analytics service (JujuBase, <baseURL>/<name>.json).
+// the shop (GFInventory, <path>index.php?q=<cmd>), the analytics service (JujuBase, <baseURL>/<name>.json)
+// and the asset bundles (Vars.assetBundlePath, /bundles/<file name>).
 using System;
 using System.Collections.Specialized;
 using System.IO;
@@ -15,7 +16,7 @@ using System.Web;
 
 namespace Services
 {
-	record Reply(int Status, string Type, string Text)
+	record Reply(int Status, string Type, string Text, byte[] Data = null)
 	{
 		static readonly JsonSerializerOptions Relaxed = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 		public static Reply Json(JsonNode node) => new Reply(200, "application/json", node.ToJsonString(Relaxed));
@@ -33,6 +34,7 @@ namespace Services
 		public string Url => "http://127.0.0.1:" + Port;
 		public string DataFolder { get; private set; }
 		public string LevelsFolder => Path.Combine(DataFolder, "levels");
+		public string BundlesFolder => Path.Combine(DataFolder, "bundles");
 
 		// port 0 picks a free port. shopSecret is GFInventory.hashSecret; apiKey and titleId are the
 		// config's jujubase apiKey and titleId.
@@ -40,6 +42,7 @@ namespace Services
 		{
 			var s = new Server { DataFolder = Path.GetFullPath(dataFolder) };
 			Directory.CreateDirectory(s.LevelsFolder);
+			Directory.CreateDirectory(s.BundlesFolder);
 			s.codes = new Codes(s.LevelsFolder);
 			string products = Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "products.json");
 			s.shop = new Shop(Path.Combine(s.DataFolder, "shop.json"), products, shopSecret);
@@ -87,7 +90,12 @@ namespace Services
 			Reply r;
 			try
 			{
-				if (path.EndsWith(".json"))
+				if (path.StartsWith("/bundles/"))
+				{
+					string file = Path.Combine(BundlesFolder, Path.GetFileName(Uri.UnescapeDataString(path)));
+					r = File.Exists(file) ? new Reply(200, "application/octet-stream", null, File.ReadAllBytes(file)) : new Reply(404, "text/plain", "no such bundle");
+				}
+				else if (path.EndsWith(".json"))
 				{
 					string name = string.Join("/", path[..^5].Split('/').TakeLast(2));
 					r = analytics.Handle(name, req.Headers, body);
@@ -103,9 +111,9 @@ namespace Services
 			{
 				r = new Reply(500, "text/plain", e.Message);
 			}
-			byte[] bytes = Encoding.UTF8.GetBytes(r.Text);
+			byte[] bytes = r.Data ?? Encoding.UTF8.GetBytes(r.Text);
 			ctx.Response.StatusCode = r.Status;
-			ctx.Response.ContentType = r.Type + "; charset=utf-8";
+			ctx.Response.ContentType = r.Data != null ? r.Type : r.Type + "; charset=utf-8";
 			ctx.Response.ContentLength64 = bytes.Length;
 			try { ctx.Response.OutputStream.Write(bytes, 0, bytes.Length); ctx.Response.Close(); }
 			catch (Exception) { }

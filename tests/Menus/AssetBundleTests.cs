@@ -8,15 +8,16 @@ public class AssetBundleTests : GameTest
 {
 	static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
 
-	string Bundle(string name)
+	// A bundle (a zip of asset files) served by the services, or in a folder of files without them.
+	string Bundle(string name, Services.Server server = null)
 	{
-		string dir = Path.Combine(Dir, "bundles");
+		string dir = server?.BundlesFolder ?? Path.Combine(Dir, "bundles");
 		Directory.CreateDirectory(dir);
 		string file = Path.Combine(dir, name);
 		using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
 			foreach (string asset in new[] { "Head-red.png", "Body-blue.png" })
 				using (Stream s = zip.CreateEntry(asset).Open()) s.Write(Png);
-		Vars.assetBundlePath = "file://" + dir + "/";
+		Vars.assetBundlePath = server != null ? server.Url + "/bundles/" : "file://" + dir + "/";
 		return file;
 	}
 
@@ -31,16 +32,17 @@ public class AssetBundleTests : GameTest
 	}
 
 	[Fact]
-	public void BundleIsDownloadedAndCachedOnce()
+	public void BundleIsDownloadedFromTheServicesAndCachedOnce()
 	{
-		string file = Bundle("android.unity3d");
+		using Services.Server server = StartServices(Dir);
+		string file = Bundle("android.unity3d", server);
 		GameObject g = Init("android.unity3d");
-		Assert.True(Vars.assetBundleLoaded);
+		Assert.True(Host.RunUntil(() => Vars.assetBundleLoaded, 5));
 		Assert.False(g);
 
 		Restart();
 		File.Delete(file);
-		Vars.assetBundlePath = "file://" + Path.GetDirectoryName(file) + "/";
+		Vars.assetBundlePath = server.Url + "/bundles/";
 		Init("android.unity3d");
 		Assert.True(Vars.assetBundleLoaded);
 	}
@@ -48,11 +50,12 @@ public class AssetBundleTests : GameTest
 	[Fact]
 	public void FailedDownloadRetriesAfterAMinute()
 	{
-		string file = Bundle("ready.unity3d");
+		using Services.Server server = StartServices(Dir);
+		string file = Bundle("ready.unity3d", server);
 		GameObject g = Init("android.unity3d");
+		Assert.True(Host.RunUntil(() => Host.Logs.Contains("Log: Connection to server failed."), 5));
 		Assert.False(Vars.assetBundleLoaded);
-		Assert.Contains("Log: Connection to server failed.", Host.Logs);
-		File.Move(file, Path.Combine(Dir, "bundles", "android.unity3d"));
+		File.Move(file, Path.Combine(server.BundlesFolder, "android.unity3d"));
 		Host.RunSeconds(58);
 		Assert.False(Vars.assetBundleLoaded);
 		Host.RunSeconds(3);
