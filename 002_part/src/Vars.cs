@@ -104,7 +104,10 @@ public class Vars : MonoBehaviour { // Init all global vars.
 	public static string savedFilename;
 	public static string tempWorld;
 	public static string levelCode;
-	public static string codeStamp;
+	/// <summary>
+	/// Sent as "stamp" with each level-code request, so it must not be null (WWWForm.AddField throws on null).
+	/// </summary>
+	public static string codeStamp = string.Empty;
 	/// <summary>
 	/// The level-code service, on this machine.
 	/// </summary>
