@@ -82,6 +82,8 @@ public class JSONGF {
 				str = "[ " + str + " ]";
 			} else if(ob != null) {
 				str = '"' + EscapeString(ob.ToString()) + '"';
+			} else {
+				str = "null";
 			}	
 		}
 		return str;
@@ -114,8 +116,11 @@ public class JSONGF {
 		char escapeHandler = '\\'; //the Backslash = \
 		bool escapeNext = false;
 		
-		//We start the loop after the first character ( { or [ )
-		//and finish it before the last  ( } or ] )
+		//We start the loop after the first character ( { )
+		//and finish it before the last  ( } ); a top level list is read as the empty key's value
+		json = json.Trim();
+		if(json.StartsWith("["))
+			json = "{\"\": " + json + "}";
 		for (int i = 1; i < json.Length - 1; i++) {
 			char ch = json[i];
 			
@@ -146,8 +151,11 @@ public class JSONGF {
 					handleString = true;
 					current = string.Empty;
 				}
+			} else if (escapeNext && ch == 'u') {
+				current += (char) Convert.ToInt32(json.Substring(i + 1, 4), 16);
+				i += 4;
 			} else if (handleString || escapeNext) {
-				current += ch;
+				current += (escapeNext && "bfnrt".IndexOf(ch) >= 0) ? "\b\f\n\r\t"["bfnrt".IndexOf(ch)] : ch;
 			} else {
 				//Process the new object parent (new KV store for JSON pairs)
 				if (ch == '{') {
@@ -220,7 +228,7 @@ public class JSONGF {
 						closedString = false;
 						current = string.Empty;
 					}
-				} else if(!closedString) {
+				} else if(!closedString && !char.IsWhiteSpace(ch)) {
 					current += ch;
 				}
 			}

@@ -605,9 +605,9 @@ public class JujuBase : MonoSingleton<JujuBase>
 			+ " data : "
 			+ "{"
 			+ " userId:" + eventReq.userId + ","
-			+ " email:" + eventReq.userEmail + ","
-			+ " username:" + eventReq.userName + ","
-			+ " password:" + eventReq.userPassword + ","
+			+ " email:" + Quotes(JSONGF.EscapeString(eventReq.userEmail)) + ","
+			+ " username:" + Quotes(JSONGF.EscapeString(eventReq.userName)) + ","
+			+ " password:" + Quotes(JSONGF.EscapeString(eventReq.userPassword)) + ","
 			+ " deviceId:" + JujuBaseUtils.GetDeviceId(mJujuBaseGUID) + ","
 			+ " titleSKU:" + Quotes(mTitleSKU)
 			+ "}" +
@@ -672,10 +672,10 @@ public class JujuBase : MonoSingleton<JujuBase>
 			  "{type:jb,"
 			+ " user:"
 			+ "{id:" + mUserId + ","
-			+ "username:" + eventReq.userName + ","
-			+ "email:" + eventReq.userEmail + ","
-			+ "password:" + eventReq.userPassword + ","
-			+ "birthDate:" + eventReq.userBirthdate + "},"
+			+ "username:" + Quotes(JSONGF.EscapeString(eventReq.userName)) + ","
+			+ "email:" + Quotes(JSONGF.EscapeString(eventReq.userEmail)) + ","
+			+ "password:" + Quotes(JSONGF.EscapeString(eventReq.userPassword)) + ","
+			+ "birthDate:" + Quotes(JSONGF.EscapeString(eventReq.userBirthdate)) + "},"
 			+ " device:"
 			+ "{deviceId:" + JujuBaseUtils.GetDeviceId(mJujuBaseGUID) + ","
 			+ " titleSKU:" + Quotes(mTitleSKU) + "}}";

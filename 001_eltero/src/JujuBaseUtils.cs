@@ -30,7 +30,7 @@ public class JujuBaseUtils
 		{
 			int val = 0;
 			if( mFields.ContainsKey( fieldName ) )
-				val = int.Parse( mFields[fieldName] );
+				int.TryParse( mFields[fieldName], out val );
 
 			return val;
 		}
@@ -115,8 +115,9 @@ public class JujuBaseUtils
 						token.type = Token.Type.Str;
 						if( c == '"' )
 						{
-							int endInd = json.IndexOf( '"', i+1 );
-							if( endInd != -1 )
+							int endInd = i+1;
+							while( endInd < json.Length && json[endInd] != '"' ) endInd += json[endInd] == '\\' ? 2 : 1;
+							if( endInd < json.Length )
 							{
 								token.str = json.Substring( i+1, endInd-(i+1) );
 								i = endInd;
@@ -128,7 +129,7 @@ public class JujuBaseUtils
 						}
 						else
 						{
-							int endInd = json.IndexOfAny( ignored, i );
+							int endInd = json.IndexOfAny( (new string( ignored ) + "}]").ToCharArray(), i );
 							if( endInd == -1 ) endInd = json.IndexOf( '}', i );
 							if (endInd >= 0)
 							{
@@ -276,13 +277,14 @@ public class JujuBaseUtils
 
 		bool prevCharWasStr = false;
 		bool quoteEncountered = false;
+		bool escaped = false;
 
 		for( int i = 0; i < jsonStr.Length; ++i )
 		{
 			char c = jsonStr[i];
 			bool charIsStr = false;
 
-			if( c == '"' )
+			if( c == '"' && !escaped )
 			{
 				// note we are in or out of quotes
 				quoteEncountered = !quoteEncountered;
@@ -304,6 +306,7 @@ public class JujuBaseUtils
 			sb.Append( c );
 
 			prevCharWasStr = charIsStr;
+			escaped = quoteEncountered && c == '\\' && !escaped;
 
 			if( c==':' && i+1 < jsonStr.Length )
 			{
@@ -360,7 +363,7 @@ public class JujuBaseUtils
 	static public int GetTimeStamp()
 	{
 		DateTime d = new DateTime( 1970, 1, 1, 0, 0, 0 );
-		return (int)( ( DateTime.Now.Ticks - d.Ticks ) / 10000000 );
+		return (int)( ( DateTime.UtcNow.Ticks - d.Ticks ) / 10000000 );
 	}
 
 	static public string GetDeviceId( string jujuBaseGuid )

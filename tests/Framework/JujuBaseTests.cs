@@ -108,7 +108,7 @@ public class JujuBaseTests : GameTest
 		using var server = StartServices(Dir);
 		JujuBase.Init(Section(server.Url), null);
 		string answer = "none";
-		JujuBase.PostJujubaseRegistration("rider@local", "rider", "secret", "2000-01-01", r => answer = r);
+		JujuBase.PostJujubaseRegistration("rider@local", "rider", "my \"open\" sesame", "2000-01-01", r => answer = r);
 		Assert.True(Host.RunUntil(() => answer != "none", 30));
 		Assert.Contains("register.ok", answer);
 
@@ -118,7 +118,7 @@ public class JujuBaseTests : GameTest
 		Assert.Contains("login.error", answer);
 		Assert.False(JujuBase.IsRegisteredWithJujuBase);
 
-		JujuBase.SetJujuBaseLogin(null, "", "rider", "secret", r => answer = r);
+		JujuBase.SetJujuBaseLogin(null, "", "rider", "my \"open\" sesame", r => answer = r);
 		Assert.True(Host.RunUntil(() => JujuBase.IsRegisteredWithJujuBase, 30));
 		Assert.Equal("rider", JujuBase.UserName);
 

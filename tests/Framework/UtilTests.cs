@@ -59,6 +59,16 @@ public class UtilTests : GameTest
 		Assert.Equal("v", ((IDictionary<string, object>)l[1])["k"]);
 		Assert.Equal(new object[] { "1", "2" }, (List<object>)l[2]);
 		Assert.Equal("u", read["t"]);
+
+		// Encode's own output read back, with a trailing newline: escapes, an empty list, a null; a top-level list.
+		data["c"] = "\u0001"; data["e"] = new List<object>(); data["z"] = null;
+		string json = JSONGF.Encode(data);
+		Assert.EndsWith("\"z\": null }", json);
+		IDictionary<string, object> back = JSONGF.Decode(json + "\n");
+		Assert.Equal("q\"b\\s/\n", back["s"]);
+		Assert.Equal("\u0001", back["c"]);
+		Assert.Empty((List<object>)back["e"]);
+		Assert.Equal(new object[] { "1", "x" }, (List<object>)JSONGF.Decode("[ 1, \"x\" ]")[""]);
 	}
 
 	[Fact]
@@ -73,6 +83,11 @@ public class UtilTests : GameTest
 		Assert.Null(obj.GetObj("missing"));
 		Assert.False(JujuBaseUtils.JsonObj.Create("{\"a\":").IsValid);
 		Assert.False(JujuBaseUtils.JsonObj.Create("[\"a\"]").IsValid);
+		Assert.Equal(0, obj.GetInt("n"));
+		var nested = JujuBaseUtils.JsonObj.Create("{\"sub\":{\"n\":5}, \"d\":1.5}");
+		Assert.True(nested.IsValid);
+		Assert.Equal("5", nested.GetObj("sub").GetString("n"));
+		Assert.Equal(0, nested.GetInt("d"));
 
 		Assert.Equal("{ \"type\":\"jb\", \"data\" : { \"id\":\"A_1\", \"sku\":\"x y\", \"e\":null}}",
 			JujuBaseUtils.jsonQuotes("{ type:jb, data : { id:A_1, sku:\"x y\", e:}}"));
@@ -82,6 +97,13 @@ public class UtilTests : GameTest
 		Assert.False(JujuBaseUtils.IsErrorJson(null));
 
 		Assert.Equal(Convert.ToHexString(SHA1.HashData(Encoding.ASCII.GetBytes("{}title"))).ToLower(), JujuBaseUtils.GenerateSignature("{}", "title"));
+
+		// The time stamp is Unix time, whatever the device's time zone.
+		string zone = Environment.GetEnvironmentVariable("TZ");
+		Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+		TimeZoneInfo.ClearCachedData();
+		try { Assert.InRange(JujuBaseUtils.GetTimeStamp() - DateTimeOffset.UtcNow.ToUnixTimeSeconds(), -5, 5); }
+		finally { Environment.SetEnvironmentVariable("TZ", zone); TimeZoneInfo.ClearCachedData(); }
 	}
 
 	[Fact]
