@@ -196,8 +196,9 @@ public class PopupMgr : MonoBehaviour
 		
 		if( mPopupDelegate != null )
 		{
-			mPopupDelegate( result );
+			PopupDelegate popupDelegate = mPopupDelegate;
 			mPopupDelegate = null;
+			popupDelegate( result );
 		}
 	}
 

@@ -65,6 +65,15 @@ public class PopupTests : GameTest
 		Tap(200, 140);
 		Host.Frame();
 		Assert.Equal(new[] { false, true }, results);
+
+		// A result that opens a follow-up popup: the follow-up's own delegate gets its answer.
+		PopupMgr.ShowPopup("First", "Body", PopupMgr.Style.confirmation, yes => Show(PopupMgr.Style.confirmation));
+		Tap(200, 140);
+		Host.Frame();
+		Assert.True(PopupMgr.PopupIsShowing);
+		Tap(200, 140);
+		Host.Frame();
+		Assert.Equal(new[] { false, true, true }, results);
 	}
 
 	[Fact]
