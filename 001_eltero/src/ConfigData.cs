@@ -154,9 +154,8 @@ public class ConfigData
     public float GetFloat(string key, float def)
     {
         string val = GetString(key);
-        // float.Parse follows the current culture, so "1.5" may fail to parse or parse differently
-        // where the decimal separator is a comma.
-        return val != string.Empty ? float.Parse(val) : def;
+        // The config writes decimals with a dot, whatever the device's culture.
+        return val != string.Empty ? float.Parse(val, System.Globalization.CultureInfo.InvariantCulture) : def;
     }
 
     public float GetFloat(string key)
@@ -252,6 +251,12 @@ public class ConfigData
     /// </summary>
     public static void OverwriteXmlNode(XmlDocument dstDoc, XmlNode dstNode, XmlNode srcNode)
     {
+        // text content has no attributes or children: the source's text replaces the destination's
+        if (srcNode.Attributes == null)
+        {
+            dstNode.Value = srcNode.Value;
+            return;
+        }
 
         // for each attribute in the source node
         foreach (XmlAttribute srcAttribute in srcNode.Attributes)
@@ -293,7 +298,7 @@ public class ConfigData
                 XmlNode[] dstNodesOfType = sortedDstNodes[key];
 
                 // check to see if the type is a named node
-                if (srcNodesOfType[0].Attributes["name"] != null)
+                if (srcNodesOfType[0].Attributes != null && srcNodesOfType[0].Attributes["name"] != null)
                 {
                     // nodes will be named, in most cases, names should exist
                     foreach (XmlNode srcNodeOfType in srcNodesOfType)

@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using UnityEngine;
 using Xunit;
 
@@ -40,6 +42,23 @@ public class ConfigTests : GameTest
 		Assert.True(eltero.Config.GetRootConfig("nosuch").Empty);
 		Assert.Equal("High Score", eltero.Config.GetRootConfig("achievementsMgr").GetSubConfig("leaderboards")
 			.GetSubConfig("leaderboard", "high_score").GetString("displayName"));
+
+		// Dotted decimals read the same where the device writes a decimal comma.
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try { Assert.Equal(1.5f, eltero.Config.CreateFromString("<a b=\"1.5\"/>").GetFloat("b")); }
+		finally { CultureInfo.CurrentCulture = culture; }
+	}
+
+	[Fact]
+	public void MergingXmlOverwritesAttributesAndText()
+	{
+		var dst = new XmlDocument();
+		dst.LoadXml("<config><title>old</title><a x='1'/></config>");
+		var src = new XmlDocument();
+		src.LoadXml("<config><title>new</title><a x='2' y='3'/><b/></config>");
+		ConfigData.OverwriteXmlNode(dst, dst.DocumentElement, src.DocumentElement);
+		Assert.Equal("<config><title>new</title><a x=\"2\" y=\"3\" /><b /></config>", dst.OuterXml);
 	}
 
 	[Fact]

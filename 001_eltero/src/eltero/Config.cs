@@ -46,7 +46,7 @@ public class Config
 						charStep = commentEnders + 2;
 					}else
 					{
-						Debug.LogError("Config: couldn't parse end of comment token, started at: "+str[charStep]);
+						Debug.LogError("Config: couldn't parse end of comment token, started at: "+(charStep-4));
 						charStep = str.Length;
 					}
 					continue;
@@ -263,8 +263,8 @@ public class Config
 	public int GetInt(string key, int def)
 	{
 		string val = GetString(key);
-		// int.Parse and float.Parse throw on malformed text, and float.Parse follows the current
-		// culture's decimal separator.
+		// int.Parse and float.Parse throw on malformed text; float.Parse reads the config's dot
+		// decimals whatever the device's culture.
 		return val != string.Empty ? int.Parse(val) : def;
 	}
 
@@ -273,7 +273,7 @@ public class Config
 	public float GetFloat(string key, float def)
 	{
 		string val = GetString(key);
-		return val != string.Empty ? float.Parse(val) : def;
+		return val != string.Empty ? float.Parse(val, System.Globalization.CultureInfo.InvariantCulture) : def;
 	}
 
 	public float GetFloat(string key){return GetFloat(key, 0f);}
@@ -471,12 +471,14 @@ public class Config
 		
 		try 
 		{
-			// If reading fails the reader is not closed; the exception is logged and false is
-			// returned.
-			TextReader fileReader = new StreamReader(xmlFileName);
-			LoadFromString(fileReader.ReadToEnd());
-			fileReader.Close();	
-			returnVal = true;
+			// If reading fails the exception is logged and false is returned, as it is when the
+			// text doesn't parse.
+			using(TextReader fileReader = new StreamReader(xmlFileName))
+			{
+				LoadFromString(fileReader.ReadToEnd());
+				fileReader.Close();	
+			}
+			returnVal = mRoot.Type != string.Empty;
 		} 
 		catch (System.Exception e) 
 		{
@@ -492,9 +494,11 @@ public class Config
 
 		try 
 		{
-			TextReader fileReader = new StreamReader(xmlFileName);
-			root = CreateFromString(fileReader.ReadToEnd());
-			fileReader.Close();	
+			using(TextReader fileReader = new StreamReader(xmlFileName))
+			{
+				root = CreateFromString(fileReader.ReadToEnd());
+				fileReader.Close();	
+			}
 		} 
 		catch (System.Exception e) 
 		{
@@ -550,8 +554,10 @@ public class Config
 			}
 			string val = tokens[tokIndex].str;
 	
-			// A duplicate attribute key throws from Dictionary.Add instead of being reported as a
-			// parse error.
+			if(node.mAttributes.ContainsKey(key))
+			{
+				return ParsingError("Config: duplicate attribute", tokens[tokIndex], originalString);
+			}
 			node.mAttributes.Add(key, val);
 			tokIndex += 1;//next
 		}
