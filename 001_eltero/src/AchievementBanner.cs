@@ -56,7 +56,9 @@ public class AchievementBanner : MonoBehaviour
 
     System.Collections.IEnumerator DropCoroutine()
     {
-        yield return new WaitForSeconds(DropDelay);
+        float waitEnd = Time.realtimeSinceStartup + DropDelay;
+        while(Time.realtimeSinceStartup < waitEnd)
+            yield return null;
 
         // Real time is used so the banner still moves while Time.timeScale is zero, such as when
         // the game is paused.
@@ -73,7 +75,9 @@ public class AchievementBanner : MonoBehaviour
         // Snaps to EndY because the loop exits before curTime reaches exactly 1.
         gameObject.transform.position = new Vector3(0, EndY, ZOffset);
 
-        yield return new WaitForSeconds(DownTime);
+        waitEnd = Time.realtimeSinceStartup + DownTime;
+        while(Time.realtimeSinceStartup < waitEnd)
+            yield return null;
 
         startTime = Time.realtimeSinceStartup;
         endTime = Time.realtimeSinceStartup + RiseTime;

@@ -60,6 +60,7 @@ public class AchievementsMgr : MonoSingleton<AchievementsMgr>
     /// post of either kind runs at a time.
     /// </summary>
     private static int mCurPendingPostInd = InvalidIndex;
+    private static int mCurPendingPostScore = InvalidScore;
     
     private static Queue<BannerDesc> mPendingBanners = new Queue<BannerDesc>();
     static GameObject BannerPrefab = null;
@@ -394,6 +395,7 @@ public class AchievementsMgr : MonoSingleton<AchievementsMgr>
                             }
                             
                             mCurPendingPostInd = index;
+                            mCurPendingPostScore = mAwaitingLeaderboards[index];
                             mImplementation.UpdateLeaderboardScore(index, mAwaitingLeaderboards[index]);
                         }
                         break;
@@ -442,7 +444,8 @@ public class AchievementsMgr : MonoSingleton<AchievementsMgr>
     }
     private static void LeaderboardResult(bool success)
     {
-        if(success && mCurPendingPostInd != InvalidIndex)
+        // A score set while the post was in flight stays waiting.
+        if(success && mCurPendingPostInd != InvalidIndex && mAwaitingLeaderboards[mCurPendingPostInd] == mCurPendingPostScore)
         {
             mAwaitingLeaderboards[mCurPendingPostInd] = InvalidScore;
         }

@@ -35,14 +35,14 @@ public class SocialMgr_Facebook_Null : SocialMgr.IFacebookPlatformImplementation
 	
 	public override void Login()
 	{
-		LoginOrOutDelegates(true);
 		mIsLoggedIn = true;
+		LoginOrOutDelegates(true);
 	}
 	
 	public override void Logout()
 	{
-		LoginOrOutDelegates(true);
 		mIsLoggedIn = false;
+		LoginOrOutDelegates(true);
 	}
 	
 	public override void SendMessage(string message, string linkToImage, string caption, bool showDialog)

@@ -417,7 +417,7 @@ public class Util
 			}
 			return StrValue;
 		}
-		catch (FormatException)
+		catch (Exception)
 		{
 			if(Application.isEditor)
             	Debug.Log("Error converting Hex to String");

@@ -52,7 +52,8 @@ namespace eltero
 			StartCoroutine(DropCoroutine());			
 		}
 		IEnumerator DropCoroutine() {
-			yield return new WaitForSeconds(DropDelay);
+			float waitEnd = Time.realtimeSinceStartup + DropDelay;
+			while(Time.realtimeSinceStartup < waitEnd) yield return null;
 			// Real time is used so the banner keeps moving while Time.timeScale is zero.
 			float startTime = Time.realtimeSinceStartup;
 			float endTime = Time.realtimeSinceStartup + DropTime;
@@ -63,7 +64,8 @@ namespace eltero
 			}
 			// The loop can end short of the target, so the final position is set explicitly.
 			transform.position = new Vector3(0, EndY, ZOffset);
-			yield return new WaitForSeconds(DownTime);
+			waitEnd = Time.realtimeSinceStartup + DownTime;
+			while(Time.realtimeSinceStartup < waitEnd) yield return null;
 			
 			
 			startTime = Time.realtimeSinceStartup;

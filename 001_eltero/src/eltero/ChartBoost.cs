@@ -11,7 +11,7 @@ public class ChartBoost
 
 	public static bool SupportedPlatform {
 		get {
-			return Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android;
+			return Application.platform == RuntimePlatform.Android;
 		}
 	}
 
