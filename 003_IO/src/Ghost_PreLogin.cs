@@ -4,6 +4,7 @@ public class Ghost_PreLogin : MonoBehaviour {
 
 	public GameObject ghostLogin;
 	bool exit = false;
+	FacebookPC.LoginDelegate onLogin;
 	// Use this for initialization
 	void Start () {
 		// When offline, show the popup and let Update leave the scene once it closes.
@@ -12,7 +13,7 @@ public class Ghost_PreLogin : MonoBehaviour {
 			exit = true;
 			return;
 		}
-		FacebookPC.onLogin += (bool _success, LitJson.JsonData _response) => {
+		onLogin = (bool _success, LitJson.JsonData _response) => {
 			if(_success){
 				_response.ToString();
 				FacebookPC.isSessionValid = true;
@@ -26,6 +27,7 @@ public class Ghost_PreLogin : MonoBehaviour {
 			}
 			return;
 		};
+		FacebookPC.onLogin += onLogin;
         if(Vars.debugMode) Debug.Log("Starting Ghost_PreLogin...");
         // Only the web player logs in; other platforms go straight to ghostLogin, as does an
         // existing valid session.
@@ -40,6 +42,10 @@ public class Ghost_PreLogin : MonoBehaviour {
         }else{
             ghostLogin.SetActive(true);
         }
+	}
+
+	void OnDestroy(){
+		FacebookPC.onLogin -= onLogin;
 	}
 
 	void Update(){

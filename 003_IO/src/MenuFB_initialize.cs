@@ -3,6 +3,7 @@ using UnityEngine;
 public class MenuFB_initialize : MonoBehaviour {
 
 	string code;
+	FacebookPC.LoginDelegate onLogin;
 	/// <summary>
 	/// Outside the web player the component is disabled, so Start never subscribes or logs in.
 	/// </summary>
@@ -19,7 +20,7 @@ public class MenuFB_initialize : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		FacebookPC.onLogin += (bool _success, LitJson.JsonData _response) => {
+		onLogin = (bool _success, LitJson.JsonData _response) => {
 			if(_success){
 				FacebookPC.isSessionValid = true;
 				Application.LoadLevel("HOME");
@@ -30,7 +31,12 @@ public class MenuFB_initialize : MonoBehaviour {
 			login();
 			return;
 		};
+		FacebookPC.onLogin += onLogin;
 		login();
+	}
+
+	void OnDestroy(){
+		FacebookPC.onLogin -= onLogin;
 	}
 
 	void login(){

@@ -76,5 +76,13 @@ public class WebLoginTests : GameTest
 		Assert.Equal("Home", Language.Get("home"));
 		Assert.Null(FacebookPC.Account.Token);
 		Assert.Equal("", Application.loadedLevelName);
+
+		// Once the scene is left, a later login elsewhere no longer reaches its handler.
+		Application.LoadLevel("Home");
+		Host.Frame();
+		FacebookPC.Account.FailSignIn = true;
+		FacebookPC.login("email");
+		Host.Frames(2);
+		Assert.Equal("Home", Application.loadedLevelName);
 	}
 }
