@@ -110,6 +110,8 @@ public class ConsoleMenuMgr : MonoBehaviour {
 		if(column == 0){
 			maxCount = mainGroup.Length - 1;
 			hPos.x = 0f;
+			if(!highlightChild.renderer.enabled)
+				ShowHighlight();
 			hPos.y = mainGroup[count].position.y;
 					currentObj = mainGroup[count].gameObject;
 					someName = currentObj.name;

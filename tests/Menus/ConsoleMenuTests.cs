@@ -161,6 +161,15 @@ public class ConsoleMenuTests : GameTest
 		A();
 		A();
 		Assert.Equal("DartBikers", Application.loadedLevelName);
+
+		Restart();
+		Menu();
+		back.GetComponent<BackButton_Home>().consoleMgr = null; // a back button not linked to the menu
+		A();
+		Stick(-1, 2);
+		A();
+		Assert.Equal("0:0", At);
+		Assert.True(hl.renderer.enabled); // the main column shows its highlight itself
 	}
 
 	[Fact]
