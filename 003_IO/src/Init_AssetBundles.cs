@@ -15,7 +15,7 @@ public class Init_AssetBundles : MonoBehaviour
 	void Awake()
 	{
 		DontDestroyOnLoad(gameObject);
-		Vars.assetBundleURL = Vars.assetBundlePath + android;
+		Vars.assetBundleURL = Vars.assetBundlePath + (Application.platform == RuntimePlatform.IPhonePlayer ? ios : Application.isWebPlayer ? webplayer : android);
 	} 
 	
 	
