@@ -55,6 +55,10 @@ public class ScrollSlider : MonoBehaviour
     {
         MenuEventManager.onEvent += onEvent;
     }
+    void OnDestroy()
+    {
+        MenuEventManager.onEvent -= onEvent;
+    }
     /// <summary>
     /// Only the strip whose sType matches the last menu event reacts to input, so several strips
     /// can share the scene.
@@ -111,7 +115,7 @@ public class ScrollSlider : MonoBehaviour
             else
             {
 
-                currentPos = pos;
+                currentPos = cam.ScreenToWorldPoint(pos);
                 currentTime = 0;
             }
             // Dragging works by parenting the strip to the pointer; leaving the slider zone or a

@@ -176,7 +176,7 @@ public class VerticalSlider : MonoBehaviour {
 				currentTime += Time.deltaTime;
 			}
 			else{
-				currentPos = tempPos;
+				currentPos = cam.ScreenToWorldPoint(tempPos);
 				currentTime = 0;
 			}
 			
@@ -196,8 +196,6 @@ public class VerticalSlider : MonoBehaviour {
 				follower.transform.parent = origParent ? origParent : null;
 			}
 			
-			// currentPos is in screen pixels while mouseScreenPos is in world units, so this
-			// comparison mixes the two spaces.
 			scrollDirection = currentPos.y > mouseScreenPos.y ? "Down" : "Up";
 			
 			if (currentPos.y == mouseScreenPos.y) { scrollDirection = string.Empty; }
