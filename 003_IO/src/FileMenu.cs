@@ -52,7 +52,7 @@ public class FileMenu : MonoBehaviour {
 			SaveFile.Instance.DeleteIt(filename);
 			if(vertSlider)vertSlider.SendMessage("DestroyChildren");
 			SaveFile.Instance.ResetView();
-			vertSlider.SendMessage("EnableSlider");
+			if(vertSlider)vertSlider.SendMessage("EnableSlider");
 		}
 		if(OpenFile){
 			SaveFile.Instance.CloseSlider();
