@@ -24,6 +24,7 @@ public class BPJoystick : MonoBehaviour
 
     void Start()  // Use this for initialization
     {
+        enumeratedJoysticks = false; // Collect the joysticks again, this one included
         if (Vars.os == "flash" || Vars.os == "console") {
             Destroy(bg);
             Destroy(gameObject);
@@ -96,8 +97,8 @@ public class BPJoystick : MonoBehaviour
 
     void Update()
     {
-        // Enumerated once per run through a static flag, so joysticks created later are never told
-        // of latched fingers.
+        // Enumerated again after each joystick starts, so joysticks of a new scene are told of
+        // latched fingers.
         if (!enumeratedJoysticks) {
             // Collect all joysticks in the game, so we can relay finger latching messages
             joysticks = (BPJoystick[])FindObjectsOfType(typeof(BPJoystick));
