@@ -62,6 +62,12 @@ namespace UnityEngine
         {
             foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 if (r.m_Type0 != null && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
+            // An object holds one renderer, as in Unity.
+            if (typeof(Renderer).IsAssignableFrom(componentType) && GetComponent(typeof(Renderer)) != null)
+            {
+                Debug.LogError("Can't add component '" + componentType.Name + "' to " + name + " because it conflicts with the existing Renderer derived component!");
+                return null;
+            }
             Component c = (Component)Activator.CreateInstance(componentType, true);
             Attach(c);
             if (c is MonoBehaviour b && activeInHierarchy) b.Wake();

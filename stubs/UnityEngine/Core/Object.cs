@@ -43,6 +43,8 @@ namespace UnityEngine
             if (Alive(obj) && !pendingDestroy.Contains(obj)) pendingDestroy.Add(obj);
         }
 
+        public static void DestroyImmediate(Object obj) => DestroyNow(obj);
+
         internal static void DestroyPending()
         {
             while (pendingDestroy.Count > 0)
