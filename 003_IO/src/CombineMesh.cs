@@ -114,6 +114,9 @@ public class CombineMesh : MonoBehaviour
 		mesh.triangles = combinedTriangles;
 		mesh.bindposes = bindPoses;
 		
+		// An object holds one renderer, so one on this object (whose own mesh may be a source) goes first.
+		if(GetComponent<MeshRenderer>())
+			DestroyImmediate(GetComponent<MeshRenderer>());
 		SkinnedMeshRenderer smr = gameObject.AddComponent(typeof(SkinnedMeshRenderer)) as SkinnedMeshRenderer;
 		smr.sharedMesh = mesh;
 		smr.bones = bones;

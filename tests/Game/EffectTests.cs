@@ -116,5 +116,14 @@ public class EffectTests : GameTest
 		Assert.Same(mesh, merged.GetComponent<MeshCollider>().sharedMesh);
 		Assert.True(merged.activeSelf && merged.renderer.enabled);
 		Assert.All(merged.transform.Cast<Transform>(), t => Assert.False(t.gameObject.activeSelf));
+
+		// The object's own mesh is a source too: its renderer gives way to the skinned one.
+		GameObject whole = Parts("Whole");
+		whole.AddComponent<MeshFilter>().sharedMesh = Triangle();
+		whole.AddComponent<MeshRenderer>();
+		whole.AddComponent<CombineMesh>().meshFilters = new MeshFilter[0];
+		Host.Frame();
+		Assert.Equal(9, whole.GetComponent<SkinnedMeshRenderer>().sharedMesh.vertexCount);
+		Assert.Same(whole.GetComponent<SkinnedMeshRenderer>(), whole.renderer);
 	}
 }
