@@ -155,7 +155,8 @@ public class JSONGF {
 				current += (char) Convert.ToInt32(json.Substring(i + 1, 4), 16);
 				i += 4;
 			} else if (handleString || escapeNext) {
-				current += (escapeNext && "bfnrt".IndexOf(ch) >= 0) ? "\b\f\n\r\t"["bfnrt".IndexOf(ch)] : ch;
+				int escapeIndex = escapeNext ? "bfnrt".IndexOf(ch) : -1;
+				current += escapeIndex >= 0 ? "\b\f\n\r\t"[escapeIndex] : ch;
 			} else {
 				//Process the new object parent (new KV store for JSON pairs)
 				if (ch == '{') {

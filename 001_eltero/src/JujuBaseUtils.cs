@@ -86,6 +86,7 @@ public class JujuBaseUtils
 		{
 			Queue<Token> queue = new Queue<Token>();
 			char[] ignored = {' ','\n','\r','\t','\0',':',','};
+			char[] valueEnds = (new string( ignored ) + "}]").ToCharArray();
 
 			for( int i = 0; i < json.Length; ++i )
 			{
@@ -129,8 +130,7 @@ public class JujuBaseUtils
 						}
 						else
 						{
-							int endInd = json.IndexOfAny( (new string( ignored ) + "}]").ToCharArray(), i );
-							if( endInd == -1 ) endInd = json.IndexOf( '}', i );
+							int endInd = json.IndexOfAny( valueEnds, i );
 							if (endInd >= 0)
 							{
 								token.str = json.Substring( i, endInd-i );

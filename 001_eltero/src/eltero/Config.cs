@@ -476,7 +476,6 @@ public class Config
 			using(TextReader fileReader = new StreamReader(xmlFileName))
 			{
 				LoadFromString(fileReader.ReadToEnd());
-				fileReader.Close();	
 			}
 			returnVal = mRoot.Type != string.Empty;
 		} 
@@ -497,7 +496,6 @@ public class Config
 			using(TextReader fileReader = new StreamReader(xmlFileName))
 			{
 				root = CreateFromString(fileReader.ReadToEnd());
-				fileReader.Close();	
 			}
 		} 
 		catch (System.Exception e) 
