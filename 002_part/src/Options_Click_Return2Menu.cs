@@ -32,7 +32,7 @@ private Vars vars;
 			tap = true;
 
 			Camera cam = Camera.main;
-			Ray ray = Camera.main.ScreenPointToRay ((Vector3)touch.position);
+			Ray ray = Camera.main.ScreenPointToRay (touch.position);
 			RaycastHit hit = new RaycastHit ();
 			if (touch.phase == TouchPhase.Began) {
 				// Any new touch arms cango, even one starting off the button. A drag disarms it.
