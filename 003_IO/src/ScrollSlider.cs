@@ -24,7 +24,7 @@ public class ScrollSlider : MonoBehaviour
     public GameObject follower;
     public GUIText status;
     Vector2 mousePos;
-    Vector3 mouseScreenPos;
+    Vector3 mouseWorldPos;
     public Transform pointer;
     public GameObject maxXstart, maxXend;
     public float snapSpeed = 5;
@@ -122,8 +122,8 @@ public class ScrollSlider : MonoBehaviour
             // non-matching strip drops the parent, and canDrag stays false until the next press.
             if (canDrag == true && mousePos.y < sliderPos.y && match == true)
             {
-                mouseScreenPos = cam.ScreenToWorldPoint(pos);
-                pointer.position = new Vector3(mouseScreenPos.x, 0, 0);
+                mouseWorldPos = cam.ScreenToWorldPoint(pos);
+                pointer.position = new Vector3(mouseWorldPos.x, 0, 0);
                 if (!parented)
                 {
                     parented = true;
@@ -137,8 +137,8 @@ public class ScrollSlider : MonoBehaviour
                 follower.transform.parent = origParent;
             }
 
-            scrollDirection = (currentPos.x > mouseScreenPos.x) ? "Left" : "Right";
-            if (currentPos.x == mouseScreenPos.x)
+            scrollDirection = (currentPos.x > mouseWorldPos.x) ? "Left" : "Right";
+            if (currentPos.x == mouseWorldPos.x)
             {
                 scrollDirection = string.Empty;
             }
@@ -223,7 +223,7 @@ public class ScrollSlider : MonoBehaviour
     {
         status.text =
             "Mouse Pos: X: " + mousePos.x.ToString("f0") + " Y: " + mousePos.y.ToString("f0") +
-            "\nWorld Mouse Pos: " + mouseScreenPos +
+            "\nWorld Mouse Pos: " + mouseWorldPos +
             "\nDiff: " + difference.ToString("f2") + "\nMsg: " + message +
             "\nTimer: " + timer.ToString("f2") + "\nTotal Time: " + totalTime.ToString("f2") +
             "\nSliding: " + sliding + "\nScroll Direction: " + scrollDirection +

@@ -18,7 +18,7 @@ public class ScrollTest : MonoBehaviour
 	public GameObject maxXend_static;
 	
 	private Vector2 mousePos;
-	private Vector3 mouseScreenPos;
+	private Vector3 mouseWorldPos;
 	private Vector3 targetSlidePos;
 	private Vector3 startPos;
 	private Vector3 endPos;
@@ -75,8 +75,8 @@ public class ScrollTest : MonoBehaviour
 			if(maxXstart.transform.position.x > maxXstart_static.transform.position.x 
 				&& maxXend.transform.position.x < maxXend_static.transform.position.x && canDrag)
 			{
-				mouseScreenPos = cam.ScreenToWorldPoint(Input.mousePosition);
-				pointer.position = new Vector3(mouseScreenPos.x,0,0);
+				mouseWorldPos = cam.ScreenToWorldPoint(Input.mousePosition);
+				pointer.position = new Vector3(mouseWorldPos.x,0,0);
 				
 				if(!parented)
 				{
@@ -171,7 +171,7 @@ public class ScrollTest : MonoBehaviour
 	private void Display ()
 	{
 		status.text = 	"Mouse Pos: X: " + mousePos.x.ToString("f0") + " Y: " + mousePos.y.ToString("f0")
-						+ "\nWorld Mouse Pos: " + mouseScreenPos
+						+ "\nWorld Mouse Pos: " + mouseWorldPos
 						+ "\nDiff: " + difference.ToString("f2") +	"\nMsg: " + message
 						+ "\nTimer: " + timer.ToString("f2")
 						+ "\nTotal Time: " + totalTime.ToString("f2")

@@ -13,7 +13,7 @@ public class VerticalSlider : MonoBehaviour {
 	public GameObject maxXstart, maxXend, maxXstart_static, maxXend_static;
 	public float snapSpeed = 5f;
 	Vector2 mousePos;
-	Vector3 mouseScreenPos;
+	Vector3 mouseWorldPos;
 	Vector3 targetSlidePos;
 	public static Vector3 startPos;
 	public static Vector3 endPos;
@@ -181,8 +181,8 @@ public class VerticalSlider : MonoBehaviour {
 			}
 			
 			if (canDrag){
-				mouseScreenPos = cam.ScreenToWorldPoint(tempPos);
-				pointer.position = new Vector3(0, mouseScreenPos.y, 0);
+				mouseWorldPos = cam.ScreenToWorldPoint(tempPos);
+				pointer.position = new Vector3(0, mouseWorldPos.y, 0);
 				// Parent the follower to the pointer. 
 				if (parented == false){
 					parented = true;
@@ -196,9 +196,9 @@ public class VerticalSlider : MonoBehaviour {
 				follower.transform.parent = origParent ? origParent : null;
 			}
 			
-			scrollDirection = currentPos.y > mouseScreenPos.y ? "Down" : "Up";
+			scrollDirection = currentPos.y > mouseWorldPos.y ? "Down" : "Up";
 			
-			if (currentPos.y == mouseScreenPos.y) { scrollDirection = string.Empty; }
+			if (currentPos.y == mouseWorldPos.y) { scrollDirection = string.Empty; }
 			
 		}
 		
@@ -288,7 +288,7 @@ public class VerticalSlider : MonoBehaviour {
 	void Display()
 	{
 		status.text = "Mouse Pos: X: " + mousePos.x.ToString("f0") + " Y: " + mousePos.y.ToString("f0")
-			+ "\nWorld Mouse Pos: " + mouseScreenPos
+			+ "\nWorld Mouse Pos: " + mouseWorldPos
 				+ "\nDiff: " + difference.ToString("f2")
 				+ "\nMsg: " + message
 				+ "\nTimer: " + timer.ToString("f2")
