@@ -370,11 +370,11 @@ public class Config
 					}
 				}else	//by default use index which ends up merging everything
 				{
-					// Despite the name, this is the longer length: with 2 incoming and 3 existing,
+					// This is the longer length: with 2 incoming and 3 existing,
 					// index 0 and 1 merge and index 2 keeps the existing node.
-					int minLength = System.Math.Max(incomings.Length, existings.Length);
-					Config[] joined = new Config[minLength];
-					for(int i=0;i<minLength;i++)
+					int maxLength = System.Math.Max(incomings.Length, existings.Length);
+					Config[] joined = new Config[maxLength];
+					for(int i=0;i<maxLength;i++)
 					{
 						if(i < incomings.Length && i < existings.Length)
 						{
