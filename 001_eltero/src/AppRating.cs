@@ -67,17 +67,17 @@ public class AppRating
     {
         bool showRateApp = false;
         int curTime = GetTimeStamp();
-        int timeToTakePicAgain = UserData.GetInt("RateApp_NextTimeToAsk");
+        int nextTimeToAsk = UserData.GetInt("RateApp_NextTimeToAsk");
 
         // A stored value of 0 means no deadline yet; the first check only schedules one and never
         // shows. For example, with 5 minutes set, it can first show 300 s later.
-        if (timeToTakePicAgain == 0)
+        if (nextTimeToAsk == 0)
         {
             UserData.SetInt("RateApp_NextTimeToAsk", curTime + mSecondsToInitialDisplay);
         }
         else
         {
-            if (curTime >= timeToTakePicAgain)
+            if (curTime >= nextTimeToAsk)
             {
                 showRateApp = true;
                 UserData.SetInt("RateApp_NextTimeToAsk", curTime + mSecondsToSubsequentDisplay);
