@@ -272,8 +272,8 @@ public class SocialMgr : MonoSingleton<SocialMgr>
         // synchronously send messages
 		bool hasPendingMessages = mPendingFacebookPostsWithDialog.Count > 0 || mPendingFacebookPosts.Count > 0 ||
                                 mPendingTwitterPosts.Count > 0;
-		bool hasWork = (mCurFacebookPost == null) && (mCurTwitterPost == null);
-		if (hasPendingMessages && hasWork)
+		bool isIdle = (mCurFacebookPost == null) && (mCurTwitterPost == null);
+		if (hasPendingMessages && isIdle)
 		{
 			// no internet at all? scrape everything out and fail it all
 			if (Application.internetReachability == NetworkReachability.NotReachable)
