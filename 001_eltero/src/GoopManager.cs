@@ -712,12 +712,12 @@ public class GoopManager {
 		// The call is skipped when a request is in flight, leaving the session unchanged.
 		if (!busy) {
 			// Falls back to the device id when no login has been stored.
-			string last_session_id = UnityEngine.PlayerPrefs.GetString(PLAYER_PREFS_ID_KEY, Util.GetUniqueDeviceID());
+			string platform_uid = UnityEngine.PlayerPrefs.GetString(PLAYER_PREFS_ID_KEY, Util.GetUniqueDeviceID());
 			m_player_name = UnityEngine.PlayerPrefs.GetString(PLAYER_PREFS_NAME_KEY, string.Empty);
 
-			Slog.Log("GoopManager: creating initial session with id: " + last_session_id);
+			Slog.Log("GoopManager: creating initial session with id: " + platform_uid);
 
-			m_goop.create_session(m_sku_id, last_session_id, (string session_id) => {
+			m_goop.create_session(m_sku_id, platform_uid, (string session_id) => {
 				if (session_id != null) {
 					Slog.Log("Session ID: " + m_goop.session_id);
 					Slog.Log("Player ID: " + m_goop.player_id);
