@@ -469,7 +469,7 @@ public class GoopManager {
 										info.player_id = (string)description_blob["id"];
 										info.score = (int)(long)description_blob["score"];
 										info.time_as_int = (int)(long)description_blob["time_as_int"];
-										info.time = ((float)info.time_as_int) / 1000.0f;
+										info.time = info.time_as_int / 1000.0f;
 										info.rider = (int) (long) description_blob["rider"];
 
 										ghost_info_list.Add(info);
