@@ -429,8 +429,7 @@ public class Util
 	#region Base64
 	public static string Base64(string data) {
         byte[] bytes = System.Text.Encoding.UTF8.GetBytes(data);
-        string decoded = Convert.ToBase64String (bytes);
-		return decoded;
+		return Convert.ToBase64String (bytes);
     }
 	
 	public static string Base64decode(string data) {
