@@ -395,10 +395,10 @@ public class Util
 		
 		foreach (char c in str)
 		{
-			int strt = c;
+			int charCode = c;
 			// Each char is written as at least two hex digits; chars above 0xFF give more digits,
 			// which Hex2Str cannot read back.
-			returnString += string.Format("{0:x2}", Convert.ToUInt32(strt.ToString()));
+			returnString += string.Format("{0:x2}", Convert.ToUInt32(charCode.ToString()));
 		}	
 		return returnString;
     }
